@@ -1,0 +1,68 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 画像の色相/明度/彩度を調整する
+/// </summary>
+[ExecuteAlways]
+[RequireComponent(typeof(Graphic))]
+public class HLSMEffect : MonoBehaviour
+{
+    [SerializeField]
+    public bool m_useCopyMaterial = true;
+
+    [SerializeField]
+    Material m_material;
+
+    [SerializeField,HideInInspector]
+    Material m_copyMaterial;
+    [System.Serializable]
+    struct HLSData
+    {
+        [SerializeField,Range(0.0f,360.0f)]
+        public float hue;
+        [SerializeField,Range(-1.0f,1.0f)]
+        public float luminance;
+        [SerializeField,Range(-1.0f,1.0f)]
+        public float saturation;
+        [SerializeField]
+        public bool mul;
+        public HLSData(float hue,float luminance,float saturation,bool mul)
+        {
+            this.hue = hue;
+            this.luminance = luminance;
+            this.saturation = saturation;
+            this.mul = mul;
+        }
+    }
+    private HLSData m_prevData;
+    Image image;
+    void OnEnable(){
+        image = GetComponent<Image>();
+
+        // Syncing the previous copy on enable means the current values are not pushed until one of
+        // them changes.
+        m_prevData = m_data;
+    }
+    void Update()
+    {
+        // Material values are pushed only when the inspector data differs from the last pushed
+        // copy, so an unchanged effect costs one struct comparison per frame.
+        if(m_data.Equals(m_prevData) == false){
+            if(image == null){
+                image = GetComponent<Image>();
+            }
+            // This writes to the material the Image currently uses; if that material is shared,
+            // every graphic using it changes too.
+            var material = image.material;
+            m_prevData = m_data;
+            material.SetFloat("_Hue", m_data.hue);
+            material.SetFloat("_Luminance", m_data.luminance);
+            material.SetFloat("_Saturation", m_data.saturation);
+            // The shader receives the bool as a float, 1 for true and 0 for false.
+            material.SetFloat("_Mul", m_data.mul ? 1.0f : 0.0f);
+        }
+    }
+    [SerializeField]
+    HLSData m_data = new HLSData(0,0,0,false);
+}
