@@ -75,14 +75,15 @@ namespace QUALEREX.Usefully.StateMachine.EasyStateMashine
         }
 
         /// <summary>
-        /// Exits the current state, then removes every registered state and every OnChange
-        /// listener.
+        /// Exits the current state, leaving none current, then removes every registered state and
+        /// every OnChange listener.
         /// </summary>
         public void Clear()
         {
             if (current != null)
             {
                 current.Exit();
+                current = null;
             }
             states.Clear();
             OnChange.RemoveAllListeners();

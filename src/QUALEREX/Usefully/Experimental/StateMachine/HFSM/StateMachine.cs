@@ -132,6 +132,8 @@ namespace QUALEREX.Usefully.Experimental.StateMachine.HFSM
 
             StateMachine<StateId, TransitId> childStateMachine;
 
+            // The active child machine is the one registered for the new state, or none.
+            currentSubStateMachine = null;
             if (childStateMachineTable.TryGetValue(currentStateId, out childStateMachine))
             {
                 currentSubStateMachine = childStateMachine;
@@ -189,7 +191,8 @@ namespace QUALEREX.Usefully.Experimental.StateMachine.HFSM
 
             currentState.Enter();
 
-            // The active child machine is restarted at its own entry state.
+            // The child machine registered for the entry state, if any, starts at its own entry state.
+            childStateMachineTable.TryGetValue(entryStateId, out currentSubStateMachine);
             if (currentSubStateMachine != null)
             {
                 currentSubStateMachine.Entry();
