@@ -222,7 +222,7 @@ namespace UnityEngine
                     .SelectMany(dir => new[] { Path.Combine(dir, path + ".prefab"), Path.Combine(dir, path + ".asset") })
                     .FirstOrDefault(File.Exists);
                 loaded = file == null ? null : Serialization.Read(file);
-                s_Loaded[path] = loaded;
+                if (loaded != null) s_Loaded[path] = loaded;
             }
             if (loaded is GameObject go && !typeof(GameObject).IsAssignableFrom(typeof(T))) return go.GetComponent<T>();
             return loaded as T;

@@ -81,8 +81,8 @@ namespace QUALEREX.Usefully
             if(retval == null)
             {
                 // Child paths grow by "/" plus the name. Under the root, whose path is empty, the
-                // result starts with "/".
-                retval = Create(Path + "/" + name);
+                // child path is the name alone, so "A/B" is level 2.
+                retval = Create(string.IsNullOrEmpty(Path) ? name : Path + "/" + name);
                 AddCategoly(retval);
             }
             return retval;

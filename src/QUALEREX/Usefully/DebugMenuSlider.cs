@@ -40,12 +40,12 @@ namespace QUALEREX.Usefully
 		private void Update(){
 			if(checkSliderValueFunc == null) return;
 			
-			// The range is refreshed every frame from the callback. Setting value before min and
-			// max means it is clamped to the previous range.
+			// The range is refreshed every frame from the callback. Min and max are set before the
+			// value, so it is clamped to the new range.
 			checkSliderValueFunc(out var value,out var min, out var max);
-			slider.value = value;
 			slider.minValue = min;
 			slider.maxValue = max;
+			slider.value = value;
 			// Shows the value and then "min～max", e.g. "0.5\n0～1".
 			valueText.text = string.Format("{0}\n{1}～{2}",slider.value,slider.minValue,slider.maxValue);
 		}
