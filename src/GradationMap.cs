@@ -48,4 +48,50 @@ public class GradationMap : MonoBehaviour
     Material m_defaultMaterial;
     #endregion
 
+    void OnEnable()
+    {
+        m_graphic = GetComponent<Graphic>();
+        m_renderer = m_graphic == null ? GetComponent<Renderer>() : null;
+        m_defaultMaterial = m_graphic != null ? m_graphic.material : m_renderer.material;
+
+        // The gradation image: 256 x 1 pixels sampled from the gradient, left to right.
+        if (m_colorTex == null)
+        {
+            m_colorTex = new Texture2D(256, 1);
+        }
+        for (int x = 0; x < m_colorTex.width; x++)
+        {
+            m_colorTex.SetPixel(x, 0, m_gradient.Evaluate(x / (float)(m_colorTex.width - 1)));
+        }
+        m_colorTex.Apply();
+
+        var material = m_useMaterial;
+        if (isUseCopyMaterial)
+        {
+            if (m_copyMaterial == null)
+            {
+                m_copyMaterial = new Material(m_useMaterial);
+            }
+            material = m_copyMaterial;
+        }
+        material.SetTexture("_GradationTex", m_colorTex);
+        SetMaterial(material);
+    }
+
+    void OnDisable()
+    {
+        SetMaterial(m_defaultMaterial);
+    }
+
+    void SetMaterial(Material material)
+    {
+        if (m_graphic != null)
+        {
+            m_graphic.material = material;
+        }
+        else
+        {
+            m_renderer.material = material;
+        }
+    }
 }

@@ -39,6 +39,13 @@ public class HLSMEffect : MonoBehaviour
     Image image;
     void OnEnable(){
         image = GetComponent<Image>();
+        // The assigned material, or a copy of it kept for this object, replaces the Image's own.
+        if(m_material != null){
+            if(m_useCopyMaterial && m_copyMaterial == null){
+                m_copyMaterial = new Material(m_material);
+            }
+            image.material = m_useCopyMaterial ? m_copyMaterial : m_material;
+        }
 
         // Syncing the previous copy on enable means the current values are not pushed until one of
         // them changes.

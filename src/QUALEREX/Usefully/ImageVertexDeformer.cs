@@ -107,6 +107,10 @@ namespace QUALEREX.Usefully
 
             //変更前の頂点を取得
             vh.GetUIVertexStream(reuse_vertices);
+            // The slicing follows the Image this component requires.
+            var image = GetComponent<Image>();
+            image_type = image.type;
+            fill_center = image.fillCenter;
             //頂点座標を変更
             MoveVertex(reuse_vertices);
 
