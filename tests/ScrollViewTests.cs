@@ -25,11 +25,6 @@ namespace QUALEREX.Usefully.Tests
             return component;
         }
 
-        protected static PointerEventData Pointer(float dx, float dy, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
-        {
-            return new PointerEventData(EventSystem.current) { delta = new Vector2(dx, dy), button = button };
-        }
-
         static string Order(Transform content)
         {
             return string.Join(",", content.Cast<Transform>().Select(t => t.name));

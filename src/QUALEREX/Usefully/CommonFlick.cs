@@ -43,7 +43,7 @@ namespace QUALEREX.Usefully
         [SerializeField]
         private RectTransform m_targetRect;
 
-        private Stack<Vector2> m_delta = new Stack<Vector2>();
+        private Queue<Vector2> m_delta = new Queue<Vector2>();
 
         [SerializeField]
         [Header("判定直近データ数")]
@@ -66,14 +66,14 @@ namespace QUALEREX.Usefully
 
         public void OnDrag(PointerEventData eventData)
         {
-            // Once the stack is full, Pop removes the most recently pushed delta before the new
-            // one is pushed.
+            // Once the queue is full, the oldest delta is dropped before the new one is added, so
+            // it keeps the most recent ones.
             if (m_delta.Count >= m_stackNum)
             {
-                m_delta.Pop();
+                m_delta.Dequeue();
             }
 
-            m_delta.Push(eventData.delta);
+            m_delta.Enqueue(eventData.delta);
         }
 
         public void OnEndDrag(PointerEventData eventData)
@@ -85,13 +85,16 @@ namespace QUALEREX.Usefully
                 if (!m_targetRect.WorldRect().Contains(eventData.pointerPressRaycast.worldPosition))
                 {
                     Debug.Log("範囲外");
+                    m_delta.Clear();
                     return;
                 }
             }
 
             // The final delta is included, so the average covers up to m_stackNum + 1 samples.
-            m_delta.Push(eventData.delta);
+            m_delta.Enqueue(eventData.delta);
             var average = new Vector2(m_delta.Sum(i => i.x), m_delta.Sum(i => i.y)) / m_delta.Count();
+            // The deltas belong to this drag only, whatever it turns out to be.
+            m_delta.Clear();
 
             var delta_magnitude = average.magnitude;
             var magnitude = m_enableMagnitude;
@@ -135,10 +138,6 @@ namespace QUALEREX.Usefully
                 m_onFlickRight.Invoke();
                 return;
             }
-
-            m_delta.Clear();
-
-
         }
     }
 }
