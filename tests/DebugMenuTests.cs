@@ -318,8 +318,9 @@ namespace QUALEREX.Usefully.Tests
                 var info = GitVersionInfo.Load();
 
                 Assert.Equal(("1a2b3c", "2026-08-01 00:00", 42), (info.Hash, info.CommitTime, info.CommitCount));
-                info.SetInfo("ffff", "now", 43);
-                Assert.Equal(("ffff", "now", 43), (info.Hash, info.CommitTime, info.CommitCount));
+                var made = ScriptableObject.CreateInstance<GitVersionInfo>();
+                made.SetInfo("ffff", "now", 43);
+                Assert.Equal(("ffff", "now", 43), (made.Hash, made.CommitTime, made.CommitCount));
             }
             finally
             {

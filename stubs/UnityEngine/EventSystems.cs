@@ -1,11 +1,11 @@
 // A plain stand-in for the engine's event system (UnityEngine.EventSystems), not the engine.
-// The host delivers pointer events by calling these handler interfaces on a GameObject's components.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
+    /// <summary>The host delivers pointer events by calling these handler interfaces on a GameObject's components.</summary>
     public interface IEventSystemHandler { }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
@@ -72,7 +72,7 @@ namespace UnityEngine.EventSystems
         }
 
         [SerializeField] List<Entry> m_Delegates = new List<Entry>();
-        public List<Entry> triggers { get { return m_Delegates; } set { m_Delegates = value; } }
+        public List<Entry> triggers => m_Delegates;
 
         public void OnPointerUp(PointerEventData eventData)
         {

@@ -1,5 +1,4 @@
 // A plain stand-in for what the engine does around the scripts (UnityEngine), not the engine.
-// Its members are the only ones in stubs/ that the engine itself lacks: the example and the tests play the host with them.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.EventSystems;
@@ -7,6 +6,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
+    /// <summary>Its members are the only ones in stubs/ that the engine itself lacks: the example and the tests play the host with them.</summary>
     public static class Host
     {
         internal static readonly List<GameObject> s_Objects = new List<GameObject>();
@@ -87,8 +87,6 @@ namespace UnityEngine
             Input.s_Released.Add(key);
         }
 
-        public static void SetScreenWidth(int width) { Screen.s_Width = width; }
-
         /// <summary>The triangle stream that the graphics step last built for the graphic.</summary>
         public static List<UIVertex> Mesh(Graphic graphic) { return graphic.m_Stream; }
 
@@ -102,7 +100,6 @@ namespace UnityEngine
             Input.s_Released.Clear();
             Time.s_Time = 0;
             Time.s_FrameCount = 0;
-            Screen.s_Width = 1920;
             EventSystem.current = null;
         }
     }

@@ -1,5 +1,4 @@
 // A plain stand-in for the engine's layout groups (UnityEngine.UI), not the engine.
-// Children keep their own sizes and are stacked from the top-left corner inside the padding.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,10 +71,10 @@ namespace UnityEngine.UI
         }
     }
 
+    /// <summary>Children keep their own sizes and are stacked from the top-left corner inside the padding.</summary>
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         [SerializeField] protected float m_Spacing;
-        public float spacing { get { return m_Spacing; } set { SetProperty(ref m_Spacing, value); } }
 
         static float Size(RectTransform child, int axis) { return axis == 0 ? child.sizeDelta.x : child.sizeDelta.y; }
 

@@ -45,9 +45,7 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return a * d; }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
         public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).magnitude < 1e-5f; }
         public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
@@ -111,7 +109,6 @@ namespace UnityEngine
 
         public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
         public bool Overlaps(Rect other) { return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax; }
-        public override string ToString() { return $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})"; }
     }
 
     [Serializable]
@@ -136,6 +133,5 @@ namespace UnityEngine
         public bool Equals(Color other) { return r == other.r && g == other.g && b == other.b && a == other.a; }
         public override bool Equals(object other) { return other is Color c && Equals(c); }
         public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
-        public override string ToString() { return $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})"; }
     }
 }

@@ -62,7 +62,6 @@ namespace UnityEngine
         internal readonly bool m_IsTemplate;
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components) : this(name, false)
         {
             foreach (var type in components) AddComponent(type);
@@ -254,8 +253,7 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
     }
 
     /// <summary>Finds the messages (Awake, Update, ...) by name on a component's type and its bases.</summary>

@@ -97,13 +97,10 @@ namespace UnityEngine
         [SerializeField] GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
         [SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
 
-        public GradientColorKey[] colorKeys { get { return m_ColorKeys; } set { m_ColorKeys = value.OrderBy(k => k.time).ToArray(); } }
-        public GradientAlphaKey[] alphaKeys { get { return m_AlphaKeys; } set { m_AlphaKeys = value.OrderBy(k => k.time).ToArray(); } }
-
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
+            m_ColorKeys = colorKeys.OrderBy(k => k.time).ToArray();
+            m_AlphaKeys = alphaKeys.OrderBy(k => k.time).ToArray();
         }
 
         public Color Evaluate(float time)
@@ -128,14 +125,11 @@ namespace UnityEngine
     {
         public float time, value, inTangent, outTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0, 0) { }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
+        public Keyframe(float time, float value)
         {
             this.time = time;
             this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
+            inTangent = outTangent = 0;
         }
     }
 
@@ -147,7 +141,7 @@ namespace UnityEngine
 
         public AnimationCurve(params Keyframe[] keys) { m_Keys = keys.OrderBy(k => k.time).ToArray(); }
 
-        public Keyframe[] keys { get { return m_Keys.ToArray(); } set { m_Keys = value.OrderBy(k => k.time).ToArray(); } }
+        public Keyframe[] keys => m_Keys.ToArray();
         public int length => m_Keys.Length;
 
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)

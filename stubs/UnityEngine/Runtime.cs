@@ -14,7 +14,6 @@ namespace UnityEngine
         internal static float s_DeltaTime = 1f / 60f;
 
         public static float deltaTime => s_DeltaTime;
-        public static float time => s_Time;
         public static float timeSinceLevelLoad => s_Time;
         internal static int frameCount => s_FrameCount;
     }
@@ -50,8 +49,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        internal static int s_Width = 1920;
-        public static int width => s_Width;
+        /// <summary>The width of the screen the host shows.</summary>
+        public static int width => 1920;
     }
 
     /// <summary>Serializes the fields that are public or [SerializeField], never properties nor [NonSerialized].</summary>

@@ -51,9 +51,9 @@ namespace UnityEngine.UI
         public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
         public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
         public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { m_HorizontalScrollbar = value; } }
-        public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
-        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
+        public Scrollbar verticalScrollbar => m_VerticalScrollbar;
+        public ScrollRectEvent onValueChanged => m_OnValueChanged;
+        public Vector2 velocity => m_Velocity;
         protected RectTransform viewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
 
         /// <summary>The content's and the view's bounds, in the view's space.</summary>

@@ -30,7 +30,7 @@ namespace UnityEngine
             return new Vector3(d.x / scale.x, d.y / scale.y, d.z / scale.z);
         }
 
-        public Transform parent { get { return m_Parent; } set { SetParent(value); } }
+        public Transform parent => m_Parent;
 
         public void SetParent(Transform parent) { SetParent(parent, true); }
 

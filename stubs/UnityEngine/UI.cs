@@ -281,7 +281,7 @@ namespace UnityEngine.UI
         {
             [SerializeField] string m_Text;
             public OptionData(string text) { m_Text = text; }
-            public string text { get { return m_Text; } set { m_Text = value; } }
+            public string text => m_Text;
         }
 
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
