@@ -57,14 +57,11 @@ class Program
             return;
         }
         var text = transform.GetComponent<Text>();
-        var toggle = transform.GetComponent<Toggle>();
+        var toggle = transform.parent?.GetComponent<Toggle>();
         if (text != null && text.text != "")
         {
-            Console.WriteLine(new string(' ', depth) + text.text.Replace("\n", " | "));
-        }
-        if (toggle != null)
-        {
-            Console.WriteLine(new string(' ', depth) + "[" + (toggle.isOn ? "x" : " ") + "]");
+            var mark = toggle != null ? (toggle.isOn ? "[x] " : "[ ] ") : "";
+            Console.WriteLine(new string(' ', depth) + mark + text.text.Replace("\n", " | "));
         }
         foreach (var child in transform.Cast<Transform>())
         {
