@@ -172,20 +172,6 @@ namespace UnityEngine
                 if (type.IsEnum) return Enum.ToObject(type, int.Parse(text, CultureInfo.InvariantCulture));
                 return System.Convert.ChangeType(double.Parse(text, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture);
             }
-            if (node is YamlSequenceNode sequence)
-            {
-                var element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                var items = sequence.Select(item => Convert(item, element, null, reference)).ToArray();
-                if (type.IsArray)
-                {
-                    var array = Array.CreateInstance(element, items.Length);
-                    Array.Copy(items, array, items.Length);
-                    return array;
-                }
-                var list = (IList)Activator.CreateInstance(type);
-                foreach (var item in items) list.Add(item);
-                return list;
-            }
             var value = current ?? Activator.CreateInstance(type, true);
             foreach (var entry in (YamlMappingNode)node)
             {
