@@ -146,6 +146,7 @@ namespace QUALEREX.Usefully.Tests
         {
             public int volume = 1;
             [SerializeField] private string player = "none";
+            public List<int> items = new List<int> { 5 };
             public string Player { get => player; set => player = value; }
         }
 
@@ -159,15 +160,17 @@ namespace QUALEREX.Usefully.Tests
         [Fact]
         public void SaveThenLoadGivesTheValuesBack()
         {
-            var saved = new Settings { volume = 7, Player = "ミナ" };
+            var saved = new Settings { volume = 7, Player = "ミナ", items = new List<int> { 3, 1 } };
             Assert.True(saved.Save(path));
 
             var loaded = new Settings();
             Assert.True(loaded.LoadFromFile(path));
+            Assert.True(loaded.LoadFromFile(path));
 
             Assert.Equal(7, loaded.volume);
             Assert.Equal("ミナ", loaded.Player);
-            Assert.Equal("{\"volume\":7,\"player\":\"ミナ\"}", saved.Dump());
+            Assert.Equal(new[] { 3, 1 }, loaded.items);
+            Assert.Equal("{\"volume\":7,\"player\":\"ミナ\",\"items\":[3,1]}", saved.Dump());
         }
 
         [Fact]

@@ -76,6 +76,8 @@ namespace UnityEngine
             {
                 var property = base.CreateProperty(member, memberSerialization);
                 property.Readable = property.Writable = true;
+                // A list that the JSON holds is replaced, not added to, as with arrays.
+                if (property.PropertyType.IsGenericType && property.PropertyType.GetGenericTypeDefinition() == typeof(List<>)) property.ObjectCreationHandling = ObjectCreationHandling.Replace;
                 return property;
             }
         }
