@@ -36,20 +36,22 @@ public class HLSMEffect : MonoBehaviour
         }
     }
     private HLSData m_prevData;
-    Image image;
+    Graphic image;
     void OnEnable(){
-        image = GetComponent<Image>();
-        // The assigned material, or a copy of it kept for this object, replaces the Image's own.
-        if(m_material != null){
+        image = GetComponent<Graphic>();
+        // The assigned material, or a copy of it (or of the graphic's own) kept for this object,
+        // replaces the graphic's own.
+        if(m_material != null || m_useCopyMaterial){
+            var source = m_material != null ? m_material : image.material;
             if(m_useCopyMaterial && m_copyMaterial == null){
-                m_copyMaterial = new Material(m_material);
+                m_copyMaterial = new Material(source);
             }
-            image.material = m_useCopyMaterial ? m_copyMaterial : m_material;
+            image.material = m_useCopyMaterial ? m_copyMaterial : source;
         }
 
-        // Syncing the previous copy on enable means the current values are not pushed until one of
-        // them changes.
-        m_prevData = m_data;
+        // A hue outside its range never equals the data, so the next Update pushes the current
+        // values.
+        m_prevData = new HLSData(-1,0,0,false);
     }
     void Update()
     {
@@ -57,9 +59,9 @@ public class HLSMEffect : MonoBehaviour
         // copy, so an unchanged effect costs one struct comparison per frame.
         if(m_data.Equals(m_prevData) == false){
             if(image == null){
-                image = GetComponent<Image>();
+                image = GetComponent<Graphic>();
             }
-            // This writes to the material the Image currently uses; if that material is shared,
+            // This writes to the material the graphic currently uses; if that material is shared,
             // every graphic using it changes too.
             var material = image.material;
             m_prevData = m_data;

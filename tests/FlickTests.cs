@@ -45,8 +45,9 @@ namespace QUALEREX.Usefully.Tests
             Drag(flick, Vector3.zero, (0, -20), (0, -30));
             Drag(flick, Vector3.zero, (-20, 5), (-30, 10));
             Drag(flick, Vector3.zero, (20, 0), (30, -10));
+            Drag(flick, Vector3.zero, (-20, 0), (-30, 0), (0, 0));
 
-            Assert.Equal(new[] { "up", "down", "left", "right" }, flicks);
+            Assert.Equal(new[] { "up", "down", "left", "right", "left" }, flicks);
         }
 
         [Fact]
@@ -139,7 +140,7 @@ namespace QUALEREX.Usefully.Tests
 
             scrollRect.StartCoroutine(scrollRect.CoStartScrollRelative(scrollRect.content.Find("1"), curve));
             Host.RunFrame(22);
-            Assert.Equal(Vector3.zero, scrollRect.content.Find("1").position);
+            Assert.Equal(new Vector3(0, 10), scrollRect.content.Find("1").position);
         }
 
         [Fact]
@@ -179,7 +180,7 @@ namespace QUALEREX.Usefully.Tests
             Assert.Equal(100 / 600f, normalized.y, 4);
 
             scrollRect.SetCenterItem(4);
-            Assert.Equal(1 - 0.26f / 0.6f, scrollRect.verticalNormalizedPosition, 4);
+            Assert.Equal(1 - 0.25f / 0.6f, scrollRect.verticalNormalizedPosition, 4);
             scrollRect.content.sizeDelta = new Vector2(1000, 300);
             var position = scrollRect.content.localPosition;
             scrollRect.SetCenterItem(9);
@@ -258,7 +259,7 @@ namespace QUALEREX.Usefully.Tests
         [Theory]
         [InlineData(0, 10f)]
         [InlineData(1, 0f)]
-        [InlineData(2, 0f)]
+        [InlineData(2, 10f)]
         public void EachCoordinateBringsTheTargetToTheCentre(int coordinate, float y)
         {
             var adsorb = NewAdsorb("{\"m_adsorbCoordinate\":" + coordinate + ",\"m_bInertiaDisable\":false,\"m_overrideMovementType\":2}");

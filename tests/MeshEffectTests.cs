@@ -56,9 +56,9 @@ namespace QUALEREX.Usefully.Tests
 
             Host.RunFrame();
 
-            var bl = new Color(0.5f, 1, 1, 1);
-            var tl = new Color(0, 1, 1, 1);
-            var br = new Color(0.5f, 1, 0, 0.5f);
+            Color32 bl = new Color(0.5f, 1, 1, 1);
+            Color32 tl = new Color(0, 1, 1, 1);
+            Color32 br = new Color(0.5f, 1, 0, 0.5f);
             Assert.Equal(new[] { bl, tl, bl, bl, br, bl }, Host.Mesh(image).Select(v => v.color));
         }
 
@@ -152,8 +152,8 @@ namespace QUALEREX.Usefully.Tests
             var right = new Vector3(43.301f, -25);
             var left = new Vector3(-4.330f, -2.5f);
             Assert.Equal(18, mesh.Count);
-            Assert.All(mesh.Take(9), v => Assert.Equal(new Color(0, 0, 0, 0.5f), v.color));
-            Assert.All(mesh.Skip(9), v => Assert.Equal(new Color(1, 1, 1, 0.5f), v.color));
+            Assert.All(mesh.Take(9), v => Assert.Equal(new Color32(0, 0, 0, 128), v.color));
+            Assert.All(mesh.Skip(9), v => Assert.Equal(new Color32(255, 255, 255, 128), v.color));
             var expected = new[] { Vector3.zero, top, right, Vector3.zero, right, left, Vector3.zero, left, top,
                 Vector3.zero, top - top.normalized * 2, right - right.normalized * 2 };
             Assert.All(expected.Zip(mesh), pair => AssertNear(pair.First, pair.Second.position));
@@ -173,6 +173,15 @@ namespace QUALEREX.Usefully.Tests
             Host.RunFrame();
 
             AssertNear(Vector3.Lerp(new Vector3(0, 100), new Vector3(0, 50), (1 / 60f) / 0.16f), Host.Mesh(chart.graphic)[1].position);
+        }
+
+        [Fact]
+        public void RadarChartShowsItsSerializedValuesBeforeTheFirstSet()
+        {
+            var chart = NewImage(200, 200).gameObject.AddComponent<RadarChart>();
+            Host.RunFrame(12);
+
+            AssertNear(new Vector3(0, 5), Host.Mesh(chart.graphic)[1].position);
         }
 
         [Fact]
@@ -220,7 +229,7 @@ namespace QUALEREX.Usefully.Tests
         }
 
         [Fact]
-        public void HLSMEffectUsesTheSharedMaterialOrKeepsTheImageOwn()
+        public void HLSMEffectUsesTheSharedMaterialOrCopiesTheGraphicOwn()
         {
             var go = InactiveImage(out var image);
             var effect = go.AddComponent<HLSMEffect>();
@@ -228,16 +237,18 @@ namespace QUALEREX.Usefully.Tests
             var material = new Material(Shader.Find("UI/HLSM"));
             SetField(effect, "m_material", material);
             go.SetActive(true);
-            var plain = InactiveImage(out var plainImage);
-            plain.AddComponent<HLSMEffect>();
-            plain.SetActive(true);
+            var text = NewRect("text", 10, 10).gameObject.AddComponent<Text>();
+            text.gameObject.SetActive(false);
+            JsonUtility.FromJsonOverwrite("{\"m_data\":{\"hue\":60}}", text.gameObject.AddComponent<HLSMEffect>());
+            text.gameObject.SetActive(true);
 
             JsonUtility.FromJsonOverwrite("{\"m_data\":{\"hue\":30}}", effect);
             Host.RunFrame();
 
             Assert.Same(material, image.material);
             Assert.Equal(30, material.GetFloat("_Hue"));
-            Assert.Same(Graphic.defaultGraphicMaterial, plainImage.material);
+            Assert.Equal(60, text.material.GetFloat("_Hue"));
+            Assert.Equal(0, Graphic.defaultGraphicMaterial.GetFloat("_Hue"));
         }
 
         static Gradient BlackToWhite()

@@ -134,4 +134,16 @@ namespace UnityEngine
         public override bool Equals(object other) { return other is Color c && Equals(c); }
         public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
     }
+
+    /// <summary>A colour in bytes, 0 to 255 for 0 to 1, as a mesh vertex holds it.</summary>
+    public struct Color32
+    {
+        public byte r, g, b, a;
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+        static byte ToByte(float value) { return (byte)Math.Round(Mathf.Clamp01(value) * 255f); }
+
+        public static implicit operator Color32(Color c) { return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a)); }
+        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
+    }
 }

@@ -109,30 +109,30 @@ namespace QUALEREX.Usefully
                 return;
             }
 
-            // The direction uses only the last event's delta, not the average. Vertical is tested
-            // first, so it wins wherever the angle ranges overlap. With the defaults, within 30°
-            // of up or down counts as vertical and within 60° of left or right counts as
-            // horizontal.
-            if (Vector2.Angle(Vector2.up, eventData.delta.normalized) < m_enableVerticalAngle)
+            // The direction uses the average too, so a pointer that stops before release keeps the
+            // drag's direction. Vertical is tested first, so it wins wherever the angle ranges
+            // overlap. With the defaults, within 30° of up or down counts as vertical and within 60°
+            // of left or right counts as horizontal.
+            if (Vector2.Angle(Vector2.up, average.normalized) < m_enableVerticalAngle)
             {
                 m_onFlickUp.Invoke();
                 return;
             }
 
-            if (Vector2.Angle(Vector2.down, eventData.delta.normalized) < m_enableVerticalAngle)
+            if (Vector2.Angle(Vector2.down, average.normalized) < m_enableVerticalAngle)
             {
                 m_onFlickDown.Invoke();
                 return;
             }
 
-            if (Vector2.Angle(Vector2.left, eventData.delta.normalized) < m_enableHorizontalAngle)
+            if (Vector2.Angle(Vector2.left, average.normalized) < m_enableHorizontalAngle)
             {
                 Debug.Log("LEFT");
                 m_onFlickLeft.Invoke();
                 return;
             }
 
-            if (Vector2.Angle(Vector2.right, eventData.delta.normalized) < m_enableHorizontalAngle)
+            if (Vector2.Angle(Vector2.right, average.normalized) < m_enableHorizontalAngle)
             {
                 Debug.Log("RIGHT");
                 m_onFlickRight.Invoke();

@@ -46,13 +46,13 @@ namespace QUALEREX.Usefully
 
                         if (!ret && !bAllowNoFile)
                         {
-                            Debug.LogErrorFormat("JsonSerializableFile load faile " + path);
+                            Debug.LogErrorFormat("JsonSerializableFile load faile {0}", path);
                         }
 
                     }
                     catch (System.Exception)
                     {
-                        Debug.LogErrorFormat("JsonSerializableFile load faile " + path);
+                        Debug.LogErrorFormat("JsonSerializableFile load faile {0}", path);
                         return false;
                     }
                 }
@@ -63,7 +63,7 @@ namespace QUALEREX.Usefully
                 {
                     return true;
                 }
-                Debug.LogErrorFormat("JsonSerializableFile not exist file " + path);
+                Debug.LogErrorFormat("JsonSerializableFile not exist file {0}", path);
                 return false;
             }
             return ret;

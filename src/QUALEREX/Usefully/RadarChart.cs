@@ -43,10 +43,11 @@ namespace QUALEREX.Usefully
 		private void Init()
 		{
 			// With no parameters nothing is rebuilt. The arrays are only reallocated when the
-			// parameter count changes, so earlier target positions carry over when the count stays
-			// the same.
+			// parameter count changes, so earlier positions carry over when the count stays the
+			// same; only new arrays start from the minimum radius.
 			if (m_param == null) return;
-			if (m_prevPos == null || m_prevPos.Length != m_param.Length)
+			bool isNew = m_prevPos == null || m_prevPos.Length != m_param.Length;
+			if (isNew)
 			{
 				// 必要な場所を確保.
 				m_prevPos = new Vector3[m_param.Length];
@@ -65,7 +66,7 @@ namespace QUALEREX.Usefully
 					m_radius * Mathf.Sin(angle),
 					0f);
 				// 前回の表示位置.
-				m_prevPos[i] = Vector3.Lerp(Vector3.zero, m_maxPos[i], MIN_PARAM);
+				if (isNew) m_prevPos[i] = Vector3.Lerp(Vector3.zero, m_maxPos[i], MIN_PARAM);
 			}
 		}
 
@@ -112,6 +113,9 @@ namespace QUALEREX.Usefully
 			{
 				return;
 			}
+
+			// Before the first Set, the serialized parameters are shown.
+			if (m_targetPos == null) Set(m_param);
 
 			// Time only advances when the mesh is rebuilt. Update keeps it dirty while m_isMove
 			// holds.
@@ -198,7 +202,7 @@ namespace QUALEREX.Usefully
 			Color color = m_effectColor;
 			// The line colour keeps the graphic's alpha, so fading the Image also fades the
 			// outline.
-			color.a *= tmpColor.a;
+			color.a *= tmpColor.a / 255f;
 
 			// カラー指定.
 			vert.color = color;

@@ -121,9 +121,11 @@ namespace QUALEREX.Usefully {
       m_bInitialized = true;
       m_currentTransform = ScrollView.FindCenterObject(true);
       if (ScrollView.horizontalScrollbar != null) {
-        var eventTrigger = ScrollView.horizontalScrollbar.GetComponent<EventTrigger>()
-                               ?? ScrollView.horizontalScrollbar.gameObject
-                                    .AddComponent<EventTrigger>();
+        var eventTrigger = ScrollView.horizontalScrollbar.GetComponent<EventTrigger>();
+        if (eventTrigger == null) {
+          eventTrigger = ScrollView.horizontalScrollbar.gameObject
+                           .AddComponent<EventTrigger>();
+        }
         if (eventTrigger != null) {
           var pointerUpEvent = new EventTrigger.Entry();
           pointerUpEvent.eventID = EventTriggerType.PointerUp;
@@ -135,9 +137,11 @@ namespace QUALEREX.Usefully {
       }
 
       if (ScrollView.verticalScrollbar != null) {
-        var eventTrigger = ScrollView.verticalScrollbar.GetComponent<EventTrigger>()
-                               ?? ScrollView.verticalScrollbar.gameObject
-                                    .AddComponent<EventTrigger>();
+        var eventTrigger = ScrollView.verticalScrollbar.GetComponent<EventTrigger>();
+        if (eventTrigger == null) {
+          eventTrigger = ScrollView.verticalScrollbar.gameObject
+                           .AddComponent<EventTrigger>();
+        }
         if (eventTrigger != null) {
           var pointerUpEvent = new EventTrigger.Entry();
           pointerUpEvent.eventID = EventTriggerType.PointerUp;

@@ -96,7 +96,7 @@ namespace QUALEREX.Usefully
 
             // The target is worked out once per selection change; later frames only ease toward
             // it.
-            if (m_selectedRectTransform == null || selected != m_selectedRectTransform.transform)
+            if (m_selectedRectTransform == null || selected != m_selectedRectTransform.gameObject)
             {
                 m_selectedRectTransform = selected.GetComponent<RectTransform>();
 
@@ -141,7 +141,8 @@ namespace QUALEREX.Usefully
                     targetNormalizedDiff = itemInversePos - lowerEdge;
                 }
 
-                if (Mathf.Approximately(targetNormalizedDiff, 0))
+                // A content no longer than the view cannot scroll, so no target is divided out.
+                if (Mathf.Approximately(targetNormalizedDiff, 0) || Mathf.Approximately(stickLength, 0))
                 {
                     return;
                 }

@@ -162,8 +162,17 @@ namespace QUALEREX.Usefully.ScrollRectExtensions
             }
 
             // The final snap reads the target's current position, so the target ends aligned even
-            // if it moved during the animation.
-            scrollRect.content.localPosition = scrollRect.content.localPosition - (scrollRect.content.InverseTransformPoint(target.position) - scrollRect.content.InverseTransformPoint(scrollRect.viewport.position));
+            // if it moved during the animation. Like the loop, it moves only the allowed axes.
+            var snapOffset = scrollRect.content.InverseTransformPoint(target.position) - scrollRect.content.InverseTransformPoint(scrollRect.viewport.position);
+            if (!scrollRect.horizontal)
+            {
+                snapOffset.x = 0;
+            }
+            if (!scrollRect.vertical)
+            {
+                snapOffset.y = 0;
+            }
+            scrollRect.content.localPosition = scrollRect.content.localPosition - snapOffset;
 
             if (onScrollEnd != null)
             {
@@ -277,9 +286,9 @@ namespace QUALEREX.Usefully.ScrollRectExtensions
 
             // とりあえず、全オブジェクトのY幅は同じと仮定。
             var itemCount = scrollRect.content.transform.childCount;
-            // Example: 10 items, viewport 400, content 1000, index 4: (0.46 - 0.2) / 0.6 is about
-            // 0.433.
-            float value = ((index + 0.6f) / itemCount - 0.5f * viewportHeight / contentHeight) / (1f - viewportHeight / contentHeight);
+            // Example: 10 items, viewport 400, content 1000, index 4: (0.45 - 0.2) / 0.6 is about
+            // 0.417.
+            float value = ((index + 0.5f) / itemCount - 0.5f * viewportHeight / contentHeight) / (1f - viewportHeight / contentHeight);
             // A vertical normalized position of 1 is the top, so the value is inverted and clamped
             // to [0, 1].
             scrollRect.verticalNormalizedPosition = Mathf.Clamp(1f - value, 0, 1);
