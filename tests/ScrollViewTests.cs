@@ -137,6 +137,9 @@ namespace QUALEREX.Usefully.Tests
 
             Host.RunFrame();
             Assert.Same(content.GetChild(0).gameObject, EventSystem.current.currentSelectedGameObject);
+            Host.RunFrame(150);
+            Assert.Equal(1, scrollRect.verticalNormalizedPosition, 3);
+            Assert.InRange(content.GetChild(0).position.y - scrollRect.transform.position.y, -50, 50);
 
             content.GetChild(9).GetComponent<Button>().Select();
             var before = scrollRect.verticalNormalizedPosition;

@@ -34,6 +34,9 @@ namespace QUALEREX.Usefully
             m_scrollRectTransform = GetComponent<RectTransform>();
             m_contentRectTransform = m_scrollRect.content;
 
+            // The target starts where the view stands, so a selection already in view leaves it there.
+            m_normalized = m_isVertical ? m_scrollRect.normalizedPosition.y : m_scrollRect.normalizedPosition.x;
+
             // Selects the first Selectable under the scroll view when nothing is selected, so
             // there is an item to follow from the first frame.
             if (EventSystem.current.currentSelectedGameObject == null)
