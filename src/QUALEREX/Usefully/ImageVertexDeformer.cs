@@ -171,8 +171,7 @@ namespace QUALEREX.Usefully
             CalcQuadCount(new_quad);
 
             //中心クアッド
-            var center = new QuadData();
-            center = GetCenter(new_quad);
+            var center = GetCenter(new_quad);
 
 
             //オフセット座標を格納
@@ -291,19 +290,16 @@ namespace QUALEREX.Usefully
         /// <param name="dis">座標毎に間隔の差をだす</param>
         private void SetSliced(List<QuadData> new_quad, List<Vector3> dis, QuadData center)
         {
-            // Same corner indices as GetCenter. For 9 quads: top_left 2, top_right 8, bottom_left
-            // 1, bottom_right 6, and mid 0.
-            var top_left = new_quad.Count == 1 ? 1 : 3;
+            // Same corner indices as GetCenter, with num quads per column. For 9 quads: top_left
+            // 2, top_right 8, bottom_left 0 and bottom_right 6.
+            var num = new_quad.Count == 1 ? 1 : 3;
             var top_right = new_quad.Count - 1;
-            var bottom_left = top_left - 1;
-            var bottom_right = new_quad.Count - top_left;
+            var top_left = num - 1;
+            var bottom_right = new_quad.Count - num;
 
-            var mid = 0;
+            var bottom_left = 0;
 
-            // The arguments map to SetCornerPos(top_left, top_right, bottom_left, bottom_right) in
-            // this order, so its corner roles are the quads bottom_left, top_right, mid and
-            // bottom_right.
-            SetCornerPos(new_quad, dis, bottom_left, top_right, mid, bottom_right);
+            SetCornerPos(new_quad, dis, top_left, top_right, bottom_left, bottom_right);
 
             // A single quad has no edge quads, so moving its corners is enough.
             if (new_quad.Count == 1)
@@ -314,17 +310,17 @@ namespace QUALEREX.Usefully
 
             // Edge quads take their outer vertices from the neighbouring corner quads, so the
             // seams stay shared after the corners move.
-            new_quad[mid + 1].bottom_left = new_quad[mid].top_left;
-            new_quad[mid + 1].top_left = new_quad[bottom_left].bottom_left;
+            new_quad[bottom_left + 1].bottom_left = new_quad[bottom_left].top_left;
+            new_quad[bottom_left + 1].top_left = new_quad[top_left].bottom_left;
 
             new_quad[top_right - 1].top_right = new_quad[top_right].bottom_right;
             new_quad[top_right - 1].bottom_right = new_quad[bottom_right].top_right;
 
             new_quad[bottom_right - 1].top_right = new_quad[top_right].top_left;
-            new_quad[bottom_right - 1].top_left = new_quad[bottom_left].top_right;
+            new_quad[bottom_right - 1].top_left = new_quad[top_left].top_right;
 
-            new_quad[bottom_left + 1].bottom_right = new_quad[bottom_right].bottom_left;
-            new_quad[bottom_left + 1].bottom_left = new_quad[mid].bottom_right;
+            new_quad[top_left + 1].bottom_right = new_quad[bottom_right].bottom_left;
+            new_quad[top_left + 1].bottom_left = new_quad[bottom_left].bottom_right;
 
 
             if (fill_center)
@@ -332,9 +328,9 @@ namespace QUALEREX.Usefully
                 // For 9 quads this is index 4.
                 var center_index = (new_quad.Count - 1) / 2;
 
-                new_quad[center_index].top_left.position = new_quad[bottom_left].bottom_right.position;
+                new_quad[center_index].top_left.position = new_quad[top_left].bottom_right.position;
                 new_quad[center_index].top_right.position = new_quad[top_right].bottom_left.position;
-                new_quad[center_index].bottom_left.position = new_quad[mid].top_right.position;
+                new_quad[center_index].bottom_left.position = new_quad[bottom_left].top_right.position;
                 new_quad[center_index].bottom_right.position = new_quad[bottom_right].top_left.position;
                 // From here, center refers to the list element itself, so the edge updates below
                 // read the same object.
@@ -342,9 +338,9 @@ namespace QUALEREX.Usefully
             }
             else
             {
-                center.top_left.position = new_quad[bottom_left].bottom_right.position;
+                center.top_left.position = new_quad[top_left].bottom_right.position;
                 center.top_right.position = new_quad[top_right].bottom_left.position;
-                center.bottom_left.position = new_quad[mid].top_right.position;
+                center.bottom_left.position = new_quad[bottom_left].top_right.position;
                 center.bottom_right.position = new_quad[bottom_right].top_left.position;
             }
 
@@ -352,15 +348,15 @@ namespace QUALEREX.Usefully
             // The inner vertices of the edge quads snap to the centre's corners. This must come
             // after the centre has been computed.
             new_quad[bottom_right - 1].bottom_left = center.top_left;
-            new_quad[mid + 1].top_right = center.top_left;
+            new_quad[bottom_left + 1].top_right = center.top_left;
 
-            new_quad[bottom_left + 1].top_left = center.bottom_left;
-            new_quad[mid + 1].bottom_right = center.bottom_left;
+            new_quad[top_left + 1].top_left = center.bottom_left;
+            new_quad[bottom_left + 1].bottom_right = center.bottom_left;
 
             new_quad[bottom_right - 1].bottom_right = center.top_right;
             new_quad[top_right - 1].top_left = center.top_right;
 
-            new_quad[bottom_left + 1].top_right = center.bottom_right;
+            new_quad[top_left + 1].top_right = center.bottom_right;
             new_quad[top_right - 1].bottom_left = center.bottom_right;
 
             // The centre positions are set again from the corner quads after the edge quads have
@@ -369,9 +365,9 @@ namespace QUALEREX.Usefully
             {
                 var center_index = (new_quad.Count - 1) / 2;
 
-                new_quad[center_index].top_left.position = new_quad[bottom_left].bottom_right.position;
+                new_quad[center_index].top_left.position = new_quad[top_left].bottom_right.position;
                 new_quad[center_index].top_right.position = new_quad[top_right].bottom_left.position;
-                new_quad[center_index].bottom_left.position = new_quad[mid].top_right.position;
+                new_quad[center_index].bottom_left.position = new_quad[bottom_left].top_right.position;
                 new_quad[center_index].bottom_right.position = new_quad[bottom_right].top_left.position;
             }
 
@@ -384,20 +380,12 @@ namespace QUALEREX.Usefully
             // In tiled mode the last four quads are the corners, taken in this order from the end
             // of the list.
             var index = new_quad.Count - 1;
-            var top_left = index--;
-            var bottom_left = index--;
-            var bottom_right = index--;
             var top_right = index--;
+            var top_left = index--;
+            var bottom_right = index--;
+            var bottom_left = index--;
 
-            // The argument order differs from the parameter names. It maps the tiled corner
-            // indices onto the roles SetCornerPos expects.
-            SetCornerPos(new_quad, dis, bottom_left, top_left, top_right, bottom_right);
-
-            var local_pos_top = ListPool<Vector3>.Get();
-            var local_pos_bottom = ListPool<Vector3>.Get();
-            var local_pos_left = ListPool<Vector3>.Get();
-            var local_pos_right = ListPool<Vector3>.Get();
-
+            SetCornerPos(new_quad, dis, top_left, top_right, bottom_left, bottom_right);
 
             //下向き一列
             float t = 0f;
@@ -406,10 +394,10 @@ namespace QUALEREX.Usefully
             var w = quad_num_width - 2;
             var h = quad_num_height - 2;
 
-            Vector3 bl = new_quad[bottom_left].bottom_right.position;
-            Vector3 br = new_quad[top_left].bottom_left.position;
-            Vector3 tl = new_quad[bottom_left].top_right.position;
-            Vector3 tr = new_quad[top_left].top_left.position;
+            Vector3 bl = new_quad[top_left].bottom_right.position;
+            Vector3 br = new_quad[top_right].bottom_left.position;
+            Vector3 tl = new_quad[top_left].top_right.position;
+            Vector3 tr = new_quad[top_right].top_left.position;
 
             var center_bl = center.top_left.position.x;
             var center_br = center.top_right.position.x;
@@ -432,13 +420,13 @@ namespace QUALEREX.Usefully
             // The strips are interleaved, so the next strip starts one index lower and steps by 2
             // like the first.
             index -= 1;
-            br = new_quad[top_right].top_right.position;
+            br = new_quad[bottom_left].top_right.position;
             bl = new_quad[bottom_right].top_left.position;
 
             center_bl = center.bottom_left.position.x;
             center_br = center.bottom_right.position.x;
 
-            tr = new_quad[top_right].bottom_right.position;
+            tr = new_quad[bottom_left].bottom_right.position;
             tl = new_quad[bottom_right].bottom_left.position;
 
             for (int i = 0; i < w; i++)
@@ -455,14 +443,14 @@ namespace QUALEREX.Usefully
             // The vertical strips start just below the last quad written by the previous strip.
             index = reserve_index - 1;
             br = new_quad[bottom_right].top_left.position;
-            bl = new_quad[top_left].bottom_left.position;
+            bl = new_quad[top_right].bottom_left.position;
 
 
             center_bl = center.bottom_right.position.y;
             center_br = center.top_right.position.y;
 
             tr = new_quad[bottom_right].top_right.position;
-            tl = new_quad[top_left].bottom_right.position;
+            tl = new_quad[top_right].bottom_right.position;
 
             for (int i = 0; i < h; i++)
             {
@@ -475,15 +463,15 @@ namespace QUALEREX.Usefully
             }
 
             index -= 1;
-            br = new_quad[top_right].top_right.position;
-            bl = new_quad[bottom_left].bottom_right.position;
+            br = new_quad[bottom_left].top_right.position;
+            bl = new_quad[top_left].bottom_right.position;
 
 
             center_bl = center.bottom_left.position.y;
             center_br = center.top_left.position.y;
 
-            tr = new_quad[top_right].top_left.position;
-            tl = new_quad[bottom_left].bottom_left.position;
+            tr = new_quad[bottom_left].top_left.position;
+            tl = new_quad[top_left].bottom_left.position;
 
             for (int i = 0; i < h; i++)
             {
@@ -523,10 +511,6 @@ namespace QUALEREX.Usefully
 
 
             }
-            ListPool<Vector3>.Release(local_pos_top);
-            ListPool<Vector3>.Release(local_pos_bottom);
-            ListPool<Vector3>.Release(local_pos_left);
-            ListPool<Vector3>.Release(local_pos_right);
         }
 
 
