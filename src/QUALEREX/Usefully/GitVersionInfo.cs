@@ -48,9 +48,7 @@ namespace QUALEREX.Usefully
         {
             // Returns null when no asset of this type exists at the path, so callers must handle
             // null.
-            var gitVersionInfoAsset = Resources.Load<GitVersionInfo>(RESOURCES_FILE_PATH);
-
-            return gitVersionInfoAsset;
+            return Resources.Load<GitVersionInfo>(RESOURCES_FILE_PATH);
         }
     }
 }

@@ -79,15 +79,14 @@ namespace QUALEREX.Usefully
             try
             {
                 string str = null;
-                byte[] buffer = bytes;
                 // Skips a UTF-8 byte order mark before parsing.
                 if ((bytes.Length >= 3) && (bytes[0] == 0xef) && (bytes[1] == 0xbb) && (bytes[2] == 0xbf))
                 {
-                    str = Encoding.UTF8.GetString(buffer, 3, buffer.Length - 3);
+                    str = Encoding.UTF8.GetString(bytes, 3, bytes.Length - 3);
                 }
                 else
                 {
-                    str = Encoding.UTF8.GetString(buffer);
+                    str = Encoding.UTF8.GetString(bytes);
                 }
 
                 // Overwrite: fields missing from the JSON keep their current values.

@@ -176,7 +176,6 @@ namespace QUALEREX.Usefully {
     void CheckNearestChange(Vector2 position) {
       if (ScrollView.FindCenterObject(true) != null) {
         var centerObject = ScrollView.FindCenterObject(true);
-        int centerObjectIndex = centerObject.GetSiblingIndex();
 
         if (m_currentTransform != centerObject) {
           m_onCenterChange.Invoke(m_currentTransform, centerObject);

@@ -25,10 +25,8 @@ namespace QUALEREX.Usefully.ScrollRectExtensions
                 Debug.LogError("必要なキーの無い AnimationCurve が入力されました");
                 yield break;
             }
-            var startKey = curve.keys[0];
             var lastKey = curve.keys[curve.length - 1];
 
-            var firstTime = startKey.time;
             var lastTime = lastKey.time;
 
             // Scaled level time, so setting timeScale to 0 pauses the animation.
@@ -71,10 +69,8 @@ namespace QUALEREX.Usefully.ScrollRectExtensions
                 Debug.LogError("必要なキーの無い AnimationCurve が入力されました");
                 yield break;
             }
-            var startKey = curve.keys[0];
             var lastKey = curve.keys[curve.length - 1];
 
-            var firstTime = startKey.time;
             var lastTime = lastKey.time;
 
             var startTime = Time.timeSinceLevelLoad;
@@ -120,10 +116,8 @@ namespace QUALEREX.Usefully.ScrollRectExtensions
                 Debug.LogError("必要なキーの無い AnimationCurve が入力されました");
                 yield break;
             }
-            var startKey = curve.keys[0];
             var lastKey = curve.keys[curve.length - 1];
 
-            var firstTime = startKey.time;
             var lastTime = lastKey.time;
 
             var startTime = Time.timeSinceLevelLoad;
@@ -275,8 +269,8 @@ namespace QUALEREX.Usefully.ScrollRectExtensions
         public static void SetCenterItem(this ScrollRect scrollRect, int index)
         {
             // sizeDelta equals the rect height only when the anchors do not stretch vertically.
-            var viewportHeight = ((RectTransform)scrollRect.viewport.transform).sizeDelta.y;
-            var contentHeight = ((RectTransform)scrollRect.content.transform).sizeDelta.y;
+            var viewportHeight = scrollRect.viewport.sizeDelta.y;
+            var contentHeight = scrollRect.content.sizeDelta.y;
 
             // そもそもスクロールの必要が無い場合
             if (contentHeight <= viewportHeight)

@@ -10,9 +10,9 @@ namespace QUALEREX.Usefully.ClassExtensions.GameObjectExtensions
         public static void SetLayerRecursively(this GameObject self, int layer)
         {
             self.layer = layer;
-            foreach (var child in self.transform)
+            foreach (Transform child in self.transform)
             {
-                SetLayerRecursively(((Transform)child).gameObject, layer);
+                SetLayerRecursively(child.gameObject, layer);
             }
         }
 
