@@ -36,17 +36,17 @@ public class HLSMEffect : MonoBehaviour
         }
     }
     private HLSData m_prevData;
-    Graphic image;
+    Graphic graphic;
     void OnEnable(){
-        image = GetComponent<Graphic>();
+        graphic = GetComponent<Graphic>();
         // The assigned material, or a copy of it (or of the graphic's own) kept for this object,
         // replaces the graphic's own.
         if(m_material != null || m_useCopyMaterial){
-            var source = m_material != null ? m_material : image.material;
+            var source = m_material != null ? m_material : graphic.material;
             if(m_useCopyMaterial && m_copyMaterial == null){
                 m_copyMaterial = new Material(source);
             }
-            image.material = m_useCopyMaterial ? m_copyMaterial : source;
+            graphic.material = m_useCopyMaterial ? m_copyMaterial : source;
         }
 
         // A hue outside its range never equals the data, so the next Update pushes the current
@@ -58,12 +58,12 @@ public class HLSMEffect : MonoBehaviour
         // Material values are pushed only when the inspector data differs from the last pushed
         // copy, so an unchanged effect costs one struct comparison per frame.
         if(m_data.Equals(m_prevData) == false){
-            if(image == null){
-                image = GetComponent<Graphic>();
+            if(graphic == null){
+                graphic = GetComponent<Graphic>();
             }
             // This writes to the material the graphic currently uses; if that material is shared,
             // every graphic using it changes too.
-            var material = image.material;
+            var material = graphic.material;
             m_prevData = m_data;
             material.SetFloat("_Hue", m_data.hue);
             material.SetFloat("_Luminance", m_data.luminance);

@@ -71,16 +71,16 @@ namespace QUALEREX.Usefully
 				// The index is copied to a local so each listener keeps its own value and not the
 				// loop's final one.
 				var itemIdx = i;
-				var goCounter = GameObject.Instantiate(item.toggleSrcObject.gameObject);
-				goCounter.SetActive(true);
-				goCounter.transform.SetParent(item.transform, false);
-				var toggle = goCounter.GetComponent<Toggle>(); 
+				var goToggle = GameObject.Instantiate(item.toggleSrcObject.gameObject);
+				goToggle.SetActive(true);
+				goToggle.transform.SetParent(item.transform, false);
+				var toggle = goToggle.GetComponent<Toggle>(); 
 
 				toggle.onValueChanged.AddListener((_value) => {
 					item.OnValueChanged(_value, itemIdx);
 				});
 				toggle.group = item.toggleGroup;
-				goCounter.GetComponentInChildren<Text>().text = setting.valueNames[i];
+				goToggle.GetComponentInChildren<Text>().text = setting.valueNames[i];
 				item.Toggles.Add(toggle);
 			}
 			DebugMenu.AddItem(item);
