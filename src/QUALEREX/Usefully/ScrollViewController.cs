@@ -34,7 +34,8 @@ namespace QUALEREX.Usefully
             m_scrollRectTransform = GetComponent<RectTransform>();
             m_contentRectTransform = m_scrollRect.content;
 
-            // The target starts where the view stands, so a selection already in view leaves it there.
+            // The target starts where the view stands, so a selection already in view leaves it
+            // there.
             m_normalized = m_isVertical ? m_scrollRect.normalizedPosition.y : m_scrollRect.normalizedPosition.x;
 
             // Selects the first Selectable under the scroll view when nothing is selected, so
